@@ -1,0 +1,133 @@
+using System;
+using GamePlugins.InspectorEnhance.Editor;
+using GamePlugins.Utilities.Editor;
+using UnityEditor;
+using UnityEngine;
+using UnityEngine.UIElements;
+using SolriDor;
+
+public class HealthBarAttributeDrawer : InspectorEnhanceAttributeDrawer<KungfuAreaAttribute, AreaData>
+{
+    protected override void DrawPropertyLayout(GUIContent label)
+    {
+        if (Event.current.rawType != EventType.Layout)
+        {
+            Vector3 center = Property.LastDrawnValueRect.position + new Vector2(Property.LastDrawnValueRect.width, Property.LastDrawnValueRect.height) * 0.5f;
+            Matrix4x4 m = Matrix4x4.TRS(center,Quaternion.identity,Vector3.one*0.5f+Vector3.right*0.5f)
+                          * Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(45,Vector3.forward),Vector3.one)
+                          *Matrix4x4.TRS(-center,Quaternion.identity,Vector3.one)
+                          *GUI.matrix;
+            GUIHelper.PushMatrix(m);
+        }
+
+        var xs =Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(-45,Vector3.forward),Vector3.one);
+        var ss = Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(45,Vector3.forward),Vector3.one);
+        int extend = ValueEntry.SmartValue.data.GetLength(0);
+        int hexennum = ValueEntry.SmartValue.data.GetLength(1);
+        if (extend<=0) return ;
+        if (hexennum <= 0) return;
+        int intersize = extend* 35;
+        var all = EditorGUILayout.GetControlRect(true, intersize +35);
+        var r = all.AlignCenter(intersize);
+        
+       
+        
+        for (int o = 0; o < extend*extend; o++)
+        {
+            
+            var two = r.SplitGrid(35,35, o);
+            var rx = two.SetWidth(two.width + 1).SetHeight(two.height + 1);
+            GamePluginsEditorGUI.DrawBorders(rx, 1);
+            
+            int x = o % extend;
+            int y = o/extend;
+            bool flag = ValueEntry.SmartValue.data[x, y];
+            if (x==ValueEntry.SmartValue.anchorX&&y==ValueEntry.SmartValue.anchorY)
+            {
+                if (flag)
+                {
+                    GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(1,1,0.3f,1));
+                }
+                else
+                {
+                    GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(0.3f,0.3f,1,1));
+                }
+             
+            }
+            else if (flag)
+            {
+                GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(1,0.3f,0.3f,1));
+                    
+            }
+            else
+            {
+                GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(0.3f,0.3f,0.3f,1));
+                
+            }
+
+            if (x==ValueEntry.SmartValue.preEffectPos.x&&y==ValueEntry.SmartValue.preEffectPos.y)
+            {
+                GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+two.width/4,two.y+two.height/4,two.width/2,two.height/2),new Color(0.8f,0,0.8f,1));
+            }
+
+            GUIStyle s = new GUIStyle();
+            s.alignment = TextAnchor.MiddleCenter;
+            s.fontSize = 16;
+                    if (ValueEntry.SmartValue.delay==null)
+                    {
+                        ValueEntry.SmartValue.delay = new int[ValueEntry.SmartValue.data.GetLength(0),ValueEntry.SmartValue.data.GetLength(1)];
+                    }
+            if (ValueEntry.SmartValue.delay[x,y]>0)
+                    {
+                        GUI.Label(two,ValueEntry.SmartValue.delay[x,y].ToString(),s);
+                    }
+
+
+           
+
+            if (two.Contains(Event.current.mousePosition))
+            {
+                if ((Event.current.type==EventType.MouseDrag || Event.current.type==EventType.MouseDown) &&Event.current.button==0)
+                {
+                    if (KongfuAreaData.editMode == KongfuAreaData.KungfuAreaEditMode.首次必选)
+                    {
+                            ValueEntry.SmartValue.data[x, y] = true;
+                       
+                    }
+                    else
+                    {
+                        ValueEntry.SmartValue.delay[x, y] = Mathf.Clamp(KongfuAreaData.delay, 0, 999);
+                    }
+                   
+                        
+
+                }else if ((Event.current.type==EventType.MouseDrag || Event.current.type==EventType.MouseDown) &&Event.current.button==1)
+                {
+                    if (KongfuAreaData.editMode == KongfuAreaData.KungfuAreaEditMode.首次必选)
+                    {
+                     ValueEntry.SmartValue.preEffectPos = new Vector2Int(x, y);
+                       
+                    }
+                   
+
+                }else if ((Event.current.type==EventType.MouseDrag || Event.current.type==EventType.MouseDown) &&Event.current.button==2)
+                {
+                    if (KongfuAreaData.editMode == KongfuAreaData.KungfuAreaEditMode.首次必选)
+                    {
+                      ValueEntry.SmartValue.data[x, y] = false;
+                      if (ValueEntry.SmartValue.preEffectPos.x==x && ValueEntry.SmartValue.preEffectPos.y==y)
+                      {
+                        ValueEntry.SmartValue.preEffectPos = Vector2Int.one*int.MinValue;
+                    }
+                       
+                    }
+                    else
+                    {
+                        ValueEntry.SmartValue.delay[x, y] = 0;
+                    }
+                }
+            }
+        }
+        GUIHelper.RequestRepaint();
+    }
+}

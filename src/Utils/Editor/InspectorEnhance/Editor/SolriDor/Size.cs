@@ -1,0 +1,119 @@
+using System;
+using GamePlugins.InspectorEnhance.Editor;
+using GamePlugins.Utilities.Editor;
+using UnityEditor;
+using UnityEngine;
+using UnityEngine.UIElements;
+
+
+namespace SolriDor
+{
+   public class SizeDrawer :  InspectorEnhanceAttributeDrawer<NpcViewAttribute, ViewData>
+    {
+        protected override void DrawPropertyLayout(GUIContent label)
+        {
+            if (Event.current.rawType != EventType.Layout)
+            {
+                Vector3 center = Property.LastDrawnValueRect.position + new Vector2(Property.LastDrawnValueRect.width, Property.LastDrawnValueRect.height) * 0.5f;
+                Matrix4x4 m = Matrix4x4.TRS(center,Quaternion.identity,Vector3.one*0.5f+Vector3.right*0.5f)
+                              * Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(45,Vector3.forward),Vector3.one)
+                              *Matrix4x4.TRS(-center,Quaternion.identity,Vector3.one)
+                              *GUI.matrix;
+                GUIHelper.PushMatrix(m);
+            }
+
+            var xs =Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(-45,Vector3.forward),Vector3.one);
+            var ss = Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(45,Vector3.forward),Vector3.one);
+            int extend = ValueEntry.SmartValue._data.GetLength(0);
+            int hexennum = ValueEntry.SmartValue._data.GetLength(1);
+            if (extend<=0) return ;
+            if (hexennum <= 0) return;
+            int intersize = extend* 35;
+            var all = EditorGUILayout.GetControlRect(true, intersize +35);
+            var r = all.AlignCenter(intersize);
+            
+           
+            
+            for (int o = 0; o < extend*extend; o++)
+            {
+                
+                var two = r.SplitGrid(35,35, o);
+                var rx = two.SetWidth(two.width + 1).SetHeight(two.height + 1);
+                GamePluginsEditorGUI.DrawBorders(rx, 1);
+                
+                int x = o % extend;
+                int y = o/extend;
+                bool flag = ValueEntry.SmartValue._data[x, y];
+                if (x==ValueEntry.SmartValue.anchorX&&y==ValueEntry.SmartValue.anchorY)
+                {
+                    if (flag)
+                    {
+                        GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(1,1,0.3f,1));
+                    }
+                    else
+                    {
+                        GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(0.3f,0.3f,1,1));
+                    }
+                 
+                }
+                else if (flag)
+                {
+                    GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(1,0.3f,0.3f,1));
+                        
+                }
+                else
+                {
+                    GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(0.3f,0.3f,0.3f,1));
+                    
+                }
+                GUIStyle s = new GUIStyle();
+                s.alignment = TextAnchor.MiddleCenter;
+                s.fontSize = 16;
+
+                if (ValueEntry.SmartValue._delay==null)
+                {
+                    ValueEntry.SmartValue._delay = new int[ValueEntry.SmartValue._data.GetLength(0),ValueEntry.SmartValue._data.GetLength(1)];
+                }
+                if (ValueEntry.SmartValue._delay[x,y]>0)
+                {
+                    GUI.Label(two,ValueEntry.SmartValue._delay[x,y].ToString(),s);
+                }
+
+
+               
+
+                if (two.Contains(Event.current.mousePosition))
+                {
+                    if ((Event.current.type==EventType.MouseDrag || Event.current.type==EventType.MouseDown) &&Event.current.button==0)
+                    {
+                        if (KongfuAreaData.editMode == KongfuAreaData.KungfuAreaEditMode.首次必选)
+                        {
+                            ValueEntry.SmartValue._data[x, y] = true;
+                       
+                        }
+                        else
+                        {
+                            ValueEntry.SmartValue._delay[x, y] = Mathf.Clamp(KongfuAreaData.delay, 0, 999);
+                        }
+                   
+                        
+
+                    }else if ((Event.current.type==EventType.MouseDrag || Event.current.type==EventType.MouseDown) &&Event.current.button==2)
+                    {
+                        if (KongfuAreaData.editMode == KongfuAreaData.KungfuAreaEditMode.首次必选)
+                        {
+                            ValueEntry.SmartValue._data[x, y] = false;
+                       
+                        }
+                        else
+                        {
+                            ValueEntry.SmartValue._delay[x, y] = 0;
+                        }
+                    }
+                }
+            }
+            GUIHelper.RequestRepaint();
+            
+        }
+    }
+}
