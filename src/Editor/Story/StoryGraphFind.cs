@@ -5,7 +5,6 @@ using XNodeEditor;
 using UnityEditor;
 using SolriDor.GameFrameworks;
 using Newtonsoft.Json.Linq;
-using SolriDor.Event;
 using Newtonsoft.Json;
 using SolriDor.Gameplay;
 using SolriDor.XNodeConditionAttr;
