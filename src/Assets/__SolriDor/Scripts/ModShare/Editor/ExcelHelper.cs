@@ -424,13 +424,13 @@ public class ExcelHelper
             filedClass.AppendLine("public Dictionary<string, _type> nameDict = new Dictionary<string, _type>();"
                               .Replace("_type", ChangeFirstLetterToUpper(sheetName)));
 
-            filedClass.AppendLine("protected override void Clear() { _type = new _type[0];  " +
+            filedClass.AppendLine(("protected override void Clear() { _type = new _type[0];  " +
                               "data = new Dictionary<int, _type>(); " +
-                              "nameDict = new Dictionary<string, _type>();}"
+                              "nameDict = new Dictionary<string, _type>();}")
                               .Replace("_type", ChangeFirstLetterToUpper(sheetName)));
 
-            filedClass.AppendLine("protected override void GenerateData() { data = new Dictionary<int, _type>();" +
-                        "foreach (_type item in _type) { data[item.Uid] = item; nameDict[item.UName] = item; } }"
+            filedClass.AppendLine(("protected override void GenerateData() { data = new Dictionary<int, _type>();" +
+                        "foreach (_type item in _type) { data[item.Uid] = item; nameDict[item.UName] = item; } }")
                               .Replace("_type", ChangeFirstLetterToUpper(sheetName)));
 
             filedClass.AppendLine("public _type GetData(int id){".Replace("_type", ChangeFirstLetterToUpper(sheetName)));
