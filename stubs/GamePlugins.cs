@@ -33,8 +33,7 @@ namespace GamePlugins.InspectorEnhance
 
     public class LabelTextAttribute : Attribute
     {
-        public string Text;
-        public LabelTextAttribute(string text) { Text = text; }
+        public LabelTextAttribute(string text) { }
     }
 
     public enum InfoMessageType { Info, Warning, Error }

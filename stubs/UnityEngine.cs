@@ -28,11 +28,6 @@ namespace UnityEngine
         public string text { get; internal set; }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute
-    {
-    }
-
     public struct Vector2
     {
         public float x, y;
@@ -139,7 +134,7 @@ namespace UnityEngine
         public static int Clamp(int value, int min, int max) => Math.Min(Math.Max(value, min), max);
     }
 
-    public enum EventType { MouseDown, MouseUp, MouseDrag, KeyDown, KeyUp, Repaint, Layout, Used }
+    public enum EventType { MouseDown, MouseUp, MouseDrag, KeyUp, Repaint, Layout, Used }
 
     public enum KeyCode { None, F12 }
 
@@ -183,7 +178,6 @@ namespace UnityEngine
 
     public class GUILayoutOption
     {
-        internal float width;
     }
 
     public static class GUI
@@ -208,7 +202,7 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float width) => new GUILayoutOption { width = width };
+        public static GUILayoutOption Width(float width) => new GUILayoutOption();
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {

@@ -177,15 +177,12 @@ namespace XNodeEditor
 
     public class NodeEditor
     {
-        static Dictionary<Node, NodeEditor> editors = new Dictionary<Node, NodeEditor>();
-
         public Node target;
         public NodeEditorWindow window;
 
         public static NodeEditor GetEditor(Node node, NodeEditorWindow window)
         {
-            if (!editors.TryGetValue(node, out var editor))
-                editors[node] = editor = Editors.Create<NodeEditor>(node.GetType(), t => t.GetCustomAttribute<CustomNodeEditorAttribute>()?.inspectedType);
+            var editor = Editors.Create<NodeEditor>(node.GetType(), t => t.GetCustomAttribute<CustomNodeEditorAttribute>()?.inspectedType);
             editor.target = node;
             editor.window = window;
             return editor;
