@@ -26,6 +26,17 @@ public class TableDataTests
 
     static JObject Read(string project, string asset) => JObject.Parse(Host.Read(project, asset));
 
+    // the tables with empty data assets Item and <skill>, paired by the wrapper's fix button
+    static string Fixed(string skill)
+    {
+        var project = Tables();
+        Asset(project, G + "data/Item.asset", "GameData.ItemScriptObject");
+        Asset(project, G + "data/" + skill + ".asset", "GameData.SkillScriptObject");
+        Asset(project, Wrapper, "UnityDataWrapper");
+        Host.Run(project, "inspect", Wrapper, "--click", "一键修复+整理");
+        return project;
+    }
+
     static string[] Names(JObject table, string field) => ((JObject)table[field]).Properties().Select(p => p.Name).Where(n => n[0] != '$').ToArray();
 
     [Fact]
@@ -49,11 +60,7 @@ public class TableDataTests
     [Fact]
     public void FixPairsByStrippedNameAndConvertAllGoesOnPastABrokenPair()
     {
-        var project = Tables();
-        Asset(project, G + "data/Item.asset", "GameData.ItemScriptObject");
-        Asset(project, G + "data/SkillData.asset", "GameData.SkillScriptObject");
-        Asset(project, Wrapper, "UnityDataWrapper");
-        Host.Run(project, "inspect", Wrapper, "--click", "一键修复+整理");
+        var project = Fixed("SkillData");
         var pairs = Read(project, Wrapper)["wappers"].Select(p => (string)p["target"]["$ref"]);
         Assert.Equal(new[] { G + "data/Item.asset", G + "data/SkillData.asset" }, pairs);
         // the first pair's text is gone: NeedFix again, that pair fails, the next converts and is told after
@@ -69,11 +76,7 @@ public class TableDataTests
     [Fact]
     public void TheConvertButtonConvertsOneTableAnewAndShowsABadJson()
     {
-        var project = Tables();
-        Asset(project, G + "data/Item.asset", "GameData.ItemScriptObject");
-        Asset(project, G + "data/Skill.asset", "GameData.SkillScriptObject");
-        Asset(project, Wrapper, "UnityDataWrapper");
-        Host.Run(project, "inspect", Wrapper, "--click", "一键修复+整理");
+        var project = Fixed("Skill");
         // the first entry's button (Item)
         Host.Run(project, "inspect", Wrapper, "--click", "转换");
         Assert.Equal(new[] { "剑", "枪" }, Names(Read(project, G + "data/Item.asset"), "nameDict"));
