@@ -99,11 +99,24 @@ namespace XNodeEditor
 
     static class Editors
     {
-        internal static IEnumerable<Type> AllTypes() => AppDomain.CurrentDomain.GetAssemblies().SelectMany(a =>
+        static Type[] types;
+        static int assemblies;
+
+        // every loaded type, read again only when an assembly has been loaded since (e.g. the compiled game scripts)
+        internal static IEnumerable<Type> AllTypes()
         {
-            try { return a.GetTypes(); }
-            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
-        });
+            var loaded = AppDomain.CurrentDomain.GetAssemblies();
+            if (loaded.Length != assemblies)
+            {
+                types = loaded.SelectMany(a =>
+                {
+                    try { return a.GetTypes(); }
+                    catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+                }).ToArray();
+                assemblies = loaded.Length;
+            }
+            return types;
+        }
 
         // the editor class whose attribute names the target's type or its nearest base type
         internal static T Create<T>(Type target, Func<Type, Type> inspected) where T : class
