@@ -160,6 +160,11 @@ namespace GamePlugins.Utilities.Editor
             GUI.matrix = matrix;
         }
 
+        public static void PopMatrix()
+        {
+            GUI.matrix = matrices.Pop();
+        }
+
         // the host draws its frames itself
         public static void RequestRepaint()
         {

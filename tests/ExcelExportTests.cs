@@ -124,12 +124,13 @@ public class ExcelExportTests
     public void TheCSharpButtonClearsCsSkipsNocodeAndUnderscoreSheetsAndKeepsDefines()
     {
         var project = Host.NewProject();
-        Workbook(project, "item.xlsx", ("Item", new[]
+        // an empty sheet first; a last column without a type, as in the data, ends the fields
+        Workbook(project, "item.xlsx", ("Empty", new object[0][]), ("Item", new[]
         {
-            new object[] { "", "编号", "名称", "数", "率", "开", "列", "密" },
-            new object[] { "", "int", "string", "long", "double", "bool", "List<int>", "int" },
-            new object[] { "", "uid", "uName", "count", "rate", "ok", "ids", "secret@DEV" },
-            new object[] { "", 1, "剑", 2, 0.5, true, "1,2", 3 },
+            new object[] { "", "编号", "名称", "数", "率", "开", "列", "密", "注" },
+            new object[] { "", "int", "string", "long", "double", "bool", "List<int>", "int", "" },
+            new object[] { "", "uid", "uName", "count", "rate", "ok", "ids", "secret@DEV", "note" },
+            new object[] { "", 1, "剑", 2, 0.5, true, "1,2", 3, "x" },
         }), ("_notes", One(6)));
         Workbook(project, "nocode_skill.xlsx", ("Skill", One(1)));
         Directory.CreateDirectory(Path.Combine(project, Folder, "cs"));

@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using SolriDor;
+using UnityEngine;
 using Xunit;
 
 public class GridDrawerTests
@@ -41,6 +42,8 @@ public class GridDrawerTests
         Assert.Single(Regex.Matches(output, "Label"));
         Assert.EndsWith("Field view\n", output);
         Assert.Contains("data:[[true,false,false],[false,false,false],[false,true,false]],anchorX", Saved());
+        // the drawers leave the GUI matrix as they found it, also for an empty grid
+        Assert.Equal(Matrix4x4.identity, GUI.matrix);
     }
 
     [Fact]
@@ -69,6 +72,15 @@ public class GridDrawerTests
         Assert.Equal(4, Regex.Matches(output, "DrawBorders").Count);
         Assert.Single(Regex.Matches(output, "Label"));
         Assert.Contains("_data:[[false,true],[false,true]]", Saved());
+        Assert.Equal(Matrix4x4.identity, GUI.matrix);
+    }
+
+    [Fact]
+    public void GridsOfOtherWidthThanHeightShowAndEditEveryCell()
+    {
+        Project("""{"data":[[false,false,false],[false,false,false]],"preEffectPos":{"x":-1,"y":-1}}""", """{"_data":[[false,false],[false,false],[false,false]]}""");
+        Assert.Equal(12, Regex.Matches(Click("210,80,0"), "DrawBorders").Count);
+        Assert.Contains("data:[[false,false,false],[false,false,true]]", Saved());
     }
 
     [Fact]

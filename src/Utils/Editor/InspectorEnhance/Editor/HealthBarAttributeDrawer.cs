@@ -10,6 +10,10 @@ public class HealthBarAttributeDrawer : InspectorEnhanceAttributeDrawer<KungfuAr
 {
     protected override void DrawPropertyLayout(GUIContent label)
     {
+        int extend = ValueEntry.SmartValue.data.GetLength(0);
+        int hexennum = ValueEntry.SmartValue.data.GetLength(1);
+        if (extend<=0) return ;
+        if (hexennum <= 0) return;
         if (Event.current.rawType != EventType.Layout)
         {
             Vector3 center = Property.LastDrawnValueRect.position + new Vector2(Property.LastDrawnValueRect.width, Property.LastDrawnValueRect.height) * 0.5f;
@@ -22,17 +26,13 @@ public class HealthBarAttributeDrawer : InspectorEnhanceAttributeDrawer<KungfuAr
 
         var xs =Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(-45,Vector3.forward),Vector3.one);
         var ss = Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(45,Vector3.forward),Vector3.one);
-        int extend = ValueEntry.SmartValue.data.GetLength(0);
-        int hexennum = ValueEntry.SmartValue.data.GetLength(1);
-        if (extend<=0) return ;
-        if (hexennum <= 0) return;
         int intersize = extend* 35;
         var all = EditorGUILayout.GetControlRect(true, intersize +35);
         var r = all.AlignCenter(intersize);
         
        
         
-        for (int o = 0; o < extend*extend; o++)
+        for (int o = 0; o < extend*hexennum; o++)
         {
             
             var two = r.SplitGrid(35,35, o);
@@ -127,6 +127,10 @@ public class HealthBarAttributeDrawer : InspectorEnhanceAttributeDrawer<KungfuAr
                     }
                 }
             }
+        }
+        if (Event.current.rawType != EventType.Layout)
+        {
+            GUIHelper.PopMatrix();
         }
         GUIHelper.RequestRepaint();
     }

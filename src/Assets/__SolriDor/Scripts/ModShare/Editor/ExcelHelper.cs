@@ -82,7 +82,7 @@ public class ExcelHelper
             }
 
             Debug.LogWarning(mSheet.TableName);
-            if (mSheet.Rows.Count < 1) return;
+            if (mSheet.Rows.Count < 1) continue;
 
             //插入数据列表
             List<Dictionary<string, object>> sheetData = new List<Dictionary<string, object>>();
@@ -310,7 +310,7 @@ public class ExcelHelper
                 sheetName = sheetName.Split('@')[0];
             }
             //读取数据
-            if (mSheet.Rows.Count < 1) return;
+            if (mSheet.Rows.Count < 1) continue;
 
             //实际列数
             int columnNum = mSheet.Columns.Count;
@@ -350,6 +350,11 @@ public class ExcelHelper
                     //@后去变成定义
                     macro_option = "#if " + filedname.Split('@')[1];
                     filedname = filedname.Split('@')[0];
+                }
+                //与数据一样,遇到类型为空的列结束
+                if (string.IsNullOrEmpty(filedtype))
+                {
+                    break;
                 }
                 if (filedname == "uid" || filedname == "uName")
                 {

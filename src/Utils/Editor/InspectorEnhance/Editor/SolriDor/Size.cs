@@ -12,6 +12,10 @@ namespace SolriDor
     {
         protected override void DrawPropertyLayout(GUIContent label)
         {
+            int extend = ValueEntry.SmartValue._data.GetLength(0);
+            int hexennum = ValueEntry.SmartValue._data.GetLength(1);
+            if (extend<=0) return ;
+            if (hexennum <= 0) return;
             if (Event.current.rawType != EventType.Layout)
             {
                 Vector3 center = Property.LastDrawnValueRect.position + new Vector2(Property.LastDrawnValueRect.width, Property.LastDrawnValueRect.height) * 0.5f;
@@ -24,17 +28,13 @@ namespace SolriDor
 
             var xs =Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(-45,Vector3.forward),Vector3.one);
             var ss = Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(45,Vector3.forward),Vector3.one);
-            int extend = ValueEntry.SmartValue._data.GetLength(0);
-            int hexennum = ValueEntry.SmartValue._data.GetLength(1);
-            if (extend<=0) return ;
-            if (hexennum <= 0) return;
             int intersize = extend* 35;
             var all = EditorGUILayout.GetControlRect(true, intersize +35);
             var r = all.AlignCenter(intersize);
             
            
             
-            for (int o = 0; o < extend*extend; o++)
+            for (int o = 0; o < extend*hexennum; o++)
             {
                 
                 var two = r.SplitGrid(35,35, o);
@@ -111,6 +111,10 @@ namespace SolriDor
                         }
                     }
                 }
+            }
+            if (Event.current.rawType != EventType.Layout)
+            {
+                GUIHelper.PopMatrix();
             }
             GUIHelper.RequestRepaint();
             
