@@ -12,10 +12,10 @@ namespace SolriDor
     {
         protected override void DrawPropertyLayout(GUIContent label)
         {
-            int extend = ValueEntry.SmartValue._data.GetLength(0);
-            int hexennum = ValueEntry.SmartValue._data.GetLength(1);
-            if (extend<=0) return ;
-            if (hexennum <= 0) return;
+            int width = ValueEntry.SmartValue._data.GetLength(0);
+            int height = ValueEntry.SmartValue._data.GetLength(1);
+            if (width<=0) return ;
+            if (height <= 0) return;
             if (Event.current.rawType != EventType.Layout)
             {
                 Vector3 center = Property.LastDrawnValueRect.position + new Vector2(Property.LastDrawnValueRect.width, Property.LastDrawnValueRect.height) * 0.5f;
@@ -26,44 +26,42 @@ namespace SolriDor
                 GUIHelper.PushMatrix(m);
             }
 
-            var xs =Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(-45,Vector3.forward),Vector3.one);
-            var ss = Matrix4x4.TRS(Vector3.zero,Quaternion.AngleAxis(45,Vector3.forward),Vector3.one);
-            int intersize = extend* 35;
-            var all = EditorGUILayout.GetControlRect(true, intersize +35);
-            var r = all.AlignCenter(intersize);
+            int gridSize = width* 35;
+            var all = EditorGUILayout.GetControlRect(true, gridSize +35);
+            var r = all.AlignCenter(gridSize);
             
            
             
-            for (int o = 0; o < extend*hexennum; o++)
+            for (int i = 0; i < width*height; i++)
             {
                 
-                var two = r.SplitGrid(35,35, o);
-                var rx = two.SetWidth(two.width + 1).SetHeight(two.height + 1);
-                GamePluginsEditorGUI.DrawBorders(rx, 1);
+                var cell = r.SplitGrid(35,35, i);
+                var border = cell.SetWidth(cell.width + 1).SetHeight(cell.height + 1);
+                GamePluginsEditorGUI.DrawBorders(border, 1);
                 
-                int x = o % extend;
-                int y = o/extend;
+                int x = i % width;
+                int y = i/width;
                 bool flag = ValueEntry.SmartValue._data[x, y];
                 if (x==ValueEntry.SmartValue.anchorX&&y==ValueEntry.SmartValue.anchorY)
                 {
                     if (flag)
                     {
-                        GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(1,1,0.3f,1));
+                        GamePluginsEditorGUI.DrawSolidRect(new Rect(cell.x+2,cell.y+2,cell.width-2,cell.height-2),new Color(1,1,0.3f,1));
                     }
                     else
                     {
-                        GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(0.3f,0.3f,1,1));
+                        GamePluginsEditorGUI.DrawSolidRect(new Rect(cell.x+2,cell.y+2,cell.width-2,cell.height-2),new Color(0.3f,0.3f,1,1));
                     }
                  
                 }
                 else if (flag)
                 {
-                    GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(1,0.3f,0.3f,1));
+                    GamePluginsEditorGUI.DrawSolidRect(new Rect(cell.x+2,cell.y+2,cell.width-2,cell.height-2),new Color(1,0.3f,0.3f,1));
                         
                 }
                 else
                 {
-                    GamePluginsEditorGUI.DrawSolidRect(new Rect(two.x+2,two.y+2,two.width-2,two.height-2),new Color(0.3f,0.3f,0.3f,1));
+                    GamePluginsEditorGUI.DrawSolidRect(new Rect(cell.x+2,cell.y+2,cell.width-2,cell.height-2),new Color(0.3f,0.3f,0.3f,1));
                     
                 }
                 GUIStyle s = new GUIStyle();
@@ -76,13 +74,13 @@ namespace SolriDor
                 }
                 if (ValueEntry.SmartValue._delay[x,y]>0)
                 {
-                    GUI.Label(two,ValueEntry.SmartValue._delay[x,y].ToString(),s);
+                    GUI.Label(cell,ValueEntry.SmartValue._delay[x,y].ToString(),s);
                 }
 
 
                
 
-                if (two.Contains(Event.current.mousePosition))
+                if (cell.Contains(Event.current.mousePosition))
                 {
                     if ((Event.current.type==EventType.MouseDrag || Event.current.type==EventType.MouseDown) &&Event.current.button==0)
                     {
