@@ -22,7 +22,6 @@ namespace SolriDor.StateMachine
     {
         public static void init(StoryGraph graph)
         {
-            UnityEngine.Object target = graph;
             if (graph.headnode == null)
             {
                 graph.headnode = graph.AddNode<StoryHeadInfoNode>();
@@ -40,11 +39,11 @@ namespace SolriDor.StateMachine
                 graph.startnode.position = new Vector2(650, 300);
                 graph.startnode.GetPort("enter").Connect(graph.opennode.GetPort("next"));
             }
-            if (!string.IsNullOrEmpty(AssetDatabase.GetAssetPath(target)))
+            if (!string.IsNullOrEmpty(AssetDatabase.GetAssetPath(graph)))
             {
-                AssetDatabase.AddObjectToAsset(graph.headnode, target);
-                AssetDatabase.AddObjectToAsset(graph.opennode, target);
-                AssetDatabase.AddObjectToAsset(graph.startnode, target);
+                AssetDatabase.AddObjectToAsset(graph.headnode, graph);
+                AssetDatabase.AddObjectToAsset(graph.opennode, graph);
+                AssetDatabase.AddObjectToAsset(graph.startnode, graph);
             }
             AssetDatabase.SaveAssets();
         }

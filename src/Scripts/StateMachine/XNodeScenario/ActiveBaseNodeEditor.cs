@@ -35,8 +35,7 @@ namespace SolriDor.StateMachine
                 {
                     menu.AddItem(new GUIContent("链接"), false, () =>
                     {
-                        var objs = Selection.objects;
-                        ConnectNode(objs);
+                        ConnectNode(Selection.objects);
                     });
                 }
                 else
